@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FadeInView : MonoBehaviour {
+	
+	public float duration = .2f;
+
+	Image image;
+	Color c;
+	Color o;
+
+
+	// Use this for initialization
+	void Start () {
+		image = GetComponent<Image>();
+		image.enabled = true;
+		c = image.color;
+		o = c;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+        c.a -= Time.unscaledDeltaTime / duration;
+		image.color = c;
+		if(c.a <= 0) {
+			Destroy(gameObject);
+		}
+	}
+}

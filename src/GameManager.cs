@@ -1,0 +1,16 @@
+/// <summary>
+/// Named values only; no members carry data, logic or explicit numbers.
+/// </summary>
+public enum GameState
+{
+    Playing,
+    Tutorial,
+    Paused,
+    Over
+}
+
+public enum GameMode
+{
+    Normal,
+    SuddenDeath
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class Tutorial : MonoBehaviour {
+    public abstract void LoadTutorial();
+    public abstract void UnloadTutorial();
+}
