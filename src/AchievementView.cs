@@ -20,6 +20,14 @@ public class AchievementView : MonoBehaviour {
     public Text topText;
     public Text tpText;
 
+    void OnEnable() {
+        ServiceController.instance.FindHistar((bool success, int rank) => {
+            if (success) {
+                topText.text = string.Format("{0:N0}", rank);
+            }
+        });
+    }
+
     public void UpdateView(bool isNormal, int index) {
         Achievement[] achievements = new Achievement[ROWS_PER_PAGE];
         int normalAchievementCount = AchievementStore.instance.NormalAchievementCount();

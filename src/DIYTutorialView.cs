@@ -82,7 +82,7 @@ public class DIYTutorialView : MonoBehaviour
                 continue;
             }
 
-            ghost.shouldTurn = !(plan[gate].isOrientationNW == gate.orientationNW);
+            ghost.shouldTurn = !(plan[gate].isOrientationNW == ((Reflector)gate).orientationNW);
             // The comparison uses the gate position saved on the previous call, which is
             // overwritten below.
             isUpdated |= ((targetPosition - (Vector2)ghost.gatePosition).magnitude > 0.01f ||

@@ -14,3 +14,18 @@ public enum GameMode
     Normal,
     SuddenDeath
 }
+
+public enum MissileType
+{
+    Slow,
+    Medium,
+    Fast,
+    Laser
+}
+
+public enum LeaderboardState
+{
+    Global,
+    Player,
+    Friend
+}

@@ -106,6 +106,10 @@ public class Gate : MonoBehaviour,
     protected void Update()
     {
         dragIndicator.gameObject.SetActive(isRepositioning);
+        if (isRepositioning)
+        {
+            dragIndicator.updateIndicators();
+        }
 
         float tOpacity = isRepositioning ? .5f : 1f;
         float tLerp = Time.unscaledDeltaTime * lerpSpeed;

@@ -41,7 +41,7 @@ public class LaunchSite : MonoBehaviour
         }
     }
 
-    public void LaunchMissile(MissileType type, Missile prefab, int count)
+    public void LaunchMissile(MissileType type, Missile prefab, int count = 0)
     {
         isLaunching = true;
         launchTime = 3f;

@@ -23,7 +23,7 @@ public class ServiceController : MonoBehaviour
     public delegate void GetFriendHiscoreCallback(bool successful, Hiscore[] hiscores);
     
     private const string SECRET_KEY = "YOUR_SECRET_KEY";
-    private const string SERVICE_URL = "https://multitasker.lorrirel.example/api/service.php";
+    public static string SERVICE_URL = "https://multitasker.lorrirel.example/api/service.php";
 
     [DllImport("__Internal")]
     private static extern int getNetworkId();
@@ -337,7 +337,7 @@ public class ServiceController : MonoBehaviour
         form.AddField("isSD", isSD ? 1 : 0);
         form.AddField("hash", hash);
         
-        string url = "https://multitasker.lorrirel.example/api/service.php?request=get-friend-hiscore"; 
+        string url = SERVICE_URL + "?request=get-friend-hiscore";
         
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {

@@ -1,0 +1,21 @@
+// Stand-in for the engine's UI Image: a sprite with a fill amount (0..1), shown when enabled.
+namespace UnityEngine.UI
+{
+    public class Image : Graphic
+    {
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] float m_FillAmount = 1f;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set { m_Sprite = value; }
+        }
+
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set { m_FillAmount = Mathf.Clamp01(value); }
+        }
+    }
+}
