@@ -182,6 +182,10 @@ public class Commands
         if (missile != null) sb.Append(' ').Append(missile.MissileType);
         var reflector = go.GetComponent<Reflector>();
         if (reflector != null) sb.Append(reflector.orientationNW ? " NW" : " NE");
+        var ghost = go.GetComponent<GateGhost>();
+        if (ghost != null) sb.Append(" gate at (").Append(Num(ghost.gatePosition.x)).Append(", ").Append(Num(ghost.gatePosition.y))
+            .Append(") goes to (").Append(Num(ghost.targetPosition.x)).Append(", ").Append(Num(ghost.targetPosition.y)).Append(')')
+            .Append(ghost.shouldTurn ? " and turns" : "");
         if (missile != null || go.GetComponent<Gate>() != null || go.GetComponent<LaunchSite>() != null)
         {
             var p = go.transform.position;

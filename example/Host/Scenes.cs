@@ -109,6 +109,7 @@ public static class Scenes
 
         var canvas = UI("Canvas", null, 1920, 1080);
         var gv = UI("GameView", canvas).gameObject.AddComponent<GameView>();
+        gc.gameView = gv;
         gv.scoreText = Label("ScoreText", gv.transform, "0");
         gv.pauseButton = Btn("PauseButton", gv.transform, gc.Pause);
         gv.pauseText = Label("PauseText", gv.pauseButton.transform, "||");
@@ -151,8 +152,10 @@ public static class Scenes
     static void BuildAIDebug()
     {
         Persistent();
-        var f = Field(true, new[] { new Vector3(-4, 1, 90), new Vector3(2, 2, 0) });
+        // Made before the field so that it launches before the sites update in a frame: the AI must not
+        // see a missile whose launch countdown has not started.
         var debugger = Add<AIMissileDebugger>("AIMissileDebugger", null);
+        var f = Field(true, new[] { new Vector3(-4, 1, 90), new Vector3(2, 2, 0) });
         debugger.launchSite1 = f.launchSites[0];
         debugger.launchSite2 = f.launchSites[1];
         debugger.missilePrefab = f.missilePrefab;
@@ -186,7 +189,6 @@ public static class Scenes
         var cam = Add<Camera>("Main Camera", null);
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(0, 0, -10);
-        cam.orthographic = true;
         cam.orthographicSize = 3.2f;
         cam.gameObject.AddComponent<BloomOptimized>();
         cam.gameObject.AddComponent<CameraView>();
@@ -239,7 +241,7 @@ public static class Scenes
     {
         var go = Obj("Missile", null);
         go.tag = "Missile";
-        go.AddComponent<Rigidbody2D>().gravityScale = 0;
+        go.AddComponent<Rigidbody2D>();
         Trigger(go, .1f);
         go.AddComponent<SpriteRenderer>().sprite = Art();
         go.AddComponent<TrailRenderer>();
@@ -320,7 +322,6 @@ public static class Scenes
         if (g is Inhibitor inh)
         {
             inh.mesh = g.fader.gameObject.AddComponent<Rigidbody2D>();
-            inh.mesh.gravityScale = 0;
         }
         if (g is Teleporter t)
         {
@@ -719,7 +720,7 @@ public static class Scenes
     }
 
     // Blank placeholder art and sound.
-    static Sprite Art() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(.5f, .5f));
+    static Sprite Art() => new Sprite();
 
-    static AudioClip Sound(string name) => AudioClip.Create(name, 1, 1, 44100, false);
+    static AudioClip Sound(string name) => new AudioClip { name = name };
 }

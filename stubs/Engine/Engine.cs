@@ -116,18 +116,6 @@ namespace UnityEngine
             Time.Reset();
         }
 
-        // Stand-ins for the operating system telling the application it is paused/resumed or quitting.
-        public static void SendApplicationPause(bool paused) => Broadcast("OnApplicationPause", paused);
-
-        public static void SendApplicationQuit() => Broadcast("OnApplicationQuit", null);
-
-        static void Broadcast(string message, object arg)
-        {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (Runs(mb))
-                    Call(mb, message, arg);
-        }
-
         internal static void LoadScene(int buildIndex)
         {
             s_PendingScene = buildIndex;
