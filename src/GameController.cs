@@ -176,7 +176,7 @@ public class GameController : MonoBehaviour {
     private Vector2 FindFreeGrid() {
         do {
             var target = IndexToWorld(new GameSave.GateSave(Random.Range(0, 9), Random.Range(0, 5), false));
-            if (Physics2D.OverlapCircleAll(target, .1f).Length == 0) {
+            if (!System.Array.Exists(Physics2D.OverlapCircleAll(target, .1f), hit => hit.CompareTag("Obstacle"))) {
                 return target;
             }
         } while (true);

@@ -22,10 +22,16 @@ public class MissileController : MonoBehaviour {
     bool laserIntroduced;
 
     public void UpdateController(GameModel gameModel) {
+        LaunchBurst(gameModel);
+
+        // The sites advance after the launches, so a missile handed out this frame already counts
+        // down to its launch when the AI first reads it.
         foreach (LaunchSite site in launchSites) {
             site.UpdateSite(Time.deltaTime);
         }
+    }
 
+    private void LaunchBurst(GameModel gameModel) {
         if (burst == null) {
             waitTime -= Time.deltaTime;
             if (waitTime > 0) {

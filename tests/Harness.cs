@@ -17,29 +17,39 @@ using Xunit;
 
 public static class Play
 {
-    public static readonly GameServer Server;
+    public static GameServer Server;
     static readonly Commands commands = new Commands();
+    static readonly string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+    static readonly int port;
 
     static Play()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("STUB_PREFS_FILE", Path.Combine(dir, "prefs.json"));
         PlayerPrefs.Reload();
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        Server = new GameServer(port, Path.Combine(dir, "server.json"));
-        Server.Start();
-        ServiceController.SERVICE_URL = Server.Url;
         Scenes.Register();
     }
 
-    // A fresh start of a scene: no objects, no stored preferences, logged out, unpaid, a new device.
+    // A fresh start of a scene: no objects, no stored preferences, logged out, unpaid, a new device
+    // and a server with no players yet.
     public static void Start(int scene, Action before = null)
     {
+        Fresh();
+        before?.Invoke();
+        Load(scene);
+    }
+
+    public static void Fresh()
+    {
         Engine.Reset();
+        Server?.Stop();
+        Server = new GameServer(port, Path.Combine(dir, Guid.NewGuid().ToString("N") + ".json"));
+        Server.Start();
+        ServiceController.SERVICE_URL = Server.Url;
         PlayerPrefs.DeleteAll();
         FB.LogOut();
         Environment.SetEnvironmentVariable("FB_STUB_USER", null);
@@ -47,8 +57,6 @@ public static class Play
         Environment.SetEnvironmentVariable("STUB_DEVICE_ID", Guid.NewGuid().ToString("N"));
         SetPaid(false);
         UnityEngine.Random.InitState(7);
-        before?.Invoke();
-        Load(scene);
     }
 
     public static void Load(int scene)

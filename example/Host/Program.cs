@@ -27,6 +27,8 @@ public static class Program
             }
         }
         if (!string.IsNullOrEmpty(server)) ServiceController.SERVICE_URL = server;
+        // Frames outrun the network under --fast, so each request is answered before the game goes on.
+        if (fast) Environment.SetEnvironmentVariable("STUB_WEB_WAIT", "1");
 
         Scenes.Register();
         SceneManager.LoadScene(scene);

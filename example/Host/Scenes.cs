@@ -356,8 +356,7 @@ public static class Scenes
         var t = o.transform;
         var tabs = UI("OptionsTabs", t).gameObject.AddComponent<OptionsSwitchView>();
         o.tabView = tabs;
-        tabs.gameOptionsToggle = Tab("GameTab", tabs.transform, null);
-        tabs.gameOptionsToggle.isOn = true;
+        tabs.gameOptionsToggle = Tab("GameTab", tabs.transform, null, true);
         tabs.socialToggle = Tab("SocialTab", tabs.transform, null);
         tabs.premiumToggle = Tab("PremiumTab", tabs.transform, null);
         Group(tabs.gameOptionsToggle, tabs.socialToggle, tabs.premiumToggle);
@@ -501,8 +500,7 @@ public static class Scenes
 
         var table = UI("AchievementTable", t).gameObject.AddComponent<AchievementTableView>();
         v.tableView = table;
-        table.regularToggle = Tab("StarTab", t, c.SwitchToStar);
-        table.regularToggle.isOn = true;
+        table.regularToggle = Tab("StarTab", t, c.SwitchToStar, true);
         table.hiddenToggle = Tab("HiddenTab", t, c.SwitchToHidden);
         Group(table.regularToggle, table.hiddenToggle);
         for (int i = 1; i <= 4; i++)
@@ -549,7 +547,7 @@ public static class Scenes
         var t = v.transform;
         v.leftButton = Btn("LeaderboardPrevButton", t, lc.PreviousPage).gameObject;
         v.rightButton = Btn("LeaderboardNextButton", t, lc.NextPage).gameObject;
-        v.globalToggle = Tab("WorldTab", t, lc.SwitchToWorld);
+        v.globalToggle = Tab("WorldTab", t, lc.SwitchToWorld, true);
         v.playerToggle = Tab("PlayerTab", t, lc.SwitchToPlayer);
         v.friendToggle = Tab("FriendTab", t, lc.SwitchToFriend);
         Group(v.globalToggle, v.playerToggle, v.friendToggle);
@@ -657,10 +655,10 @@ public static class Scenes
     }
 
     // A tab toggle: turning it on calls onSelected.
-    static Toggle Tab(string name, Transform parent, UnityAction onSelected)
+    static Toggle Tab(string name, Transform parent, UnityAction onSelected, bool on = false)
     {
         var toggle = UI(name, parent).gameObject.AddComponent<Toggle>();
-        toggle.isOn = false;
+        toggle.isOn = on;
         if (onSelected != null) toggle.onValueChanged.AddListener(on => { if (on) onSelected(); });
         return toggle;
     }

@@ -64,8 +64,11 @@ namespace UnityEngine.Networking
                     throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered");
                 m_Operation = new UnityWebRequestAsyncOperation(this);
             }
-            var thread = new Thread(Run) { IsBackground = true, Name = "UnityWebRequest" };
-            thread.Start();
+            // With STUB_WEB_WAIT=1 (the host's --fast runs) the answer is awaited here, as if the network took no time.
+            if (Environment.GetEnvironmentVariable("STUB_WEB_WAIT") == "1")
+                Run();
+            else
+                new Thread(Run) { IsBackground = true, Name = "UnityWebRequest" }.Start();
             return m_Operation;
         }
 
