@@ -69,6 +69,7 @@ public static class Play
     {
         string printed = commands.Run(line);
         Assert.DoesNotContain("error:", printed);
+        Step(1);
         return printed;
     }
 

@@ -41,13 +41,17 @@ public static class Program
         return 0;
     }
 
-    // Each command runs as soon as it is read; frames run only inside commands (wait, drag).
+    // Each command runs as soon as it is read, then one frame; other frames run only inside wait and drag.
     static void RunFast(Commands commands)
     {
         Commands.Step();
         string line;
         while (!commands.QuitRequested && (line = Console.ReadLine()) != null)
+        {
             Write(commands.Run(line));
+            // As in play, a frame passes before the next input: a panel just opened has started.
+            Commands.Step();
+        }
     }
 
     // Frames run at 60 per second of real time; lines typed meanwhile wait in a queue for the next frame.
