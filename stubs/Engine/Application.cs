@@ -11,7 +11,6 @@ namespace UnityEngine
 
         public static string version => "1.0";
 
-        public static bool isPlaying => true;
 
         public static void OpenURL(string url)
         {

@@ -20,7 +20,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID() => m_Id;
 
         public override int GetHashCode() => m_Id;
 

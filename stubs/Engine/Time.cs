@@ -20,7 +20,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
 
         // Real time of the stand-in is the sum of the frames' unscaled deltas, so runs are repeatable.
-        public static float realtimeSinceStartup => unscaledTime;
 
         public static int frameCount { get; private set; }
 

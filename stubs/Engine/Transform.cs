@@ -45,12 +45,6 @@ namespace UnityEngine
             set { m_LocalEulerAngles = parentT == null ? value : value - parentT.WorldEuler; }
         }
 
-        public Quaternion rotation
-        {
-            get { return Quaternion.Euler(WorldEuler); }
-            set { eulerAngles = value.eulerAngles; }
-        }
-
         public Vector3 position
         {
             get { return parentT == null ? m_LocalPosition : parentT.position + Turn(m_LocalPosition, parentT.WorldEuler.z); }

@@ -18,18 +18,6 @@ namespace UnityEngine.Events
                 m_Listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            lock (m_Listeners)
-                m_Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            lock (m_Listeners)
-                m_Listeners.Clear();
-        }
-
         // Calls the listeners present when Invoke starts, in the order they were added.
         public void Invoke()
         {
@@ -50,18 +38,6 @@ namespace UnityEngine.Events
         {
             lock (m_Listeners)
                 m_Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            lock (m_Listeners)
-                m_Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            lock (m_Listeners)
-                m_Listeners.Clear();
         }
 
         // Calls the listeners present when Invoke starts, in the order they were added.
