@@ -209,6 +209,7 @@ public class LeaderboardController : MonoBehaviour {
         } else {
             leaderboardModel.gameMode = GameMode.Normal;
         }
+        leaderboardModel.friendRankings = null;
 
         InitializeInformation();
     }

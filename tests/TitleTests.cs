@@ -28,6 +28,7 @@ public class TitleTests
     [Fact]
     public void TitleStoresDefaultsMovesLegacyPrefsOncePlaysItselfAndLabelsTheGame()
     {
+        // On a portrait screen the camera must grow to keep 5.2 units across.
         Screen.width = 1080;
         Screen.height = 1920;
         try
