@@ -261,6 +261,7 @@ public class GameController : MonoBehaviour {
         PlayerPrefs.SetFloat("game_average", (average * plays + gameModel.score) / (plays + 1));
         PlayerPrefs.SetInt("game_number", plays + 1);
 
+        overView.gameObject.SetActive(true);
         if (gameModel.score == 0) {
             AchievementStore.instance.CompleteAchievement(0, true);
         }
@@ -271,8 +272,6 @@ public class GameController : MonoBehaviour {
         PlayerPrefs.SetInt("pending_hiscore", 1);
         ServiceController.instance.CheckPendingUpdate();
         StartCoroutine(FindRank());
-
-        overView.gameObject.SetActive(true);
         overView.UpdateUI(gameModel);
     }
 

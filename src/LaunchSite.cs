@@ -127,6 +127,9 @@ public class LaunchSite : MonoBehaviour
         indicatorStage3.gameObject.SetActive(false);
         helperSprite.gameObject.SetActive(false);
 
+        // The AI reads the heading from cachedVelocity, which the missile only fills on its first
+        // Update; without it a missile just launched has no heading and the AI's walk never ends.
+        launchingMissile.cachedVelocity = launchingMissile.initialVelocity;
         launchingMissile.gameObject.SetActive(true);
 
         source.PlayOneShot(launchSfx, PlayerPrefs.GetFloat("sfx_volume"));

@@ -69,6 +69,7 @@ public static class Play
     {
         string printed = commands.Run(line);
         Assert.DoesNotContain("error:", printed);
+        Assert.False(System.Text.RegularExpressions.Regex.IsMatch(printed, "^(not |no object|usage|unknown)"), printed);
         Step(1);
         return printed;
     }

@@ -44,8 +44,9 @@ public class PlayTests
     public void SuddenDeathIsPremiumWithLasersOneHpAndItsOwnHiscoreAndBoard()
     {
         Play.Start(1);
+        // Unpaid, the premium tab has no sudden death switch.
         Do("click OptionsButton", "click PremiumTab", "wait 0.1");
-        Assert.StartsWith("not shown", Play.Run("click SuddenDeathSwitch"));
+        Assert.Null(Play.Shown("SuddenDeathSwitch"));
         Play.OtherPlayer("Ann", 50);
         Play.SetPaid(true);
         Play.Load(1);
@@ -53,6 +54,7 @@ public class PlayTests
             "click CloseOptionsButton", "click NewGameButton", "wait 0.1");
         Assert.NotNull(Play.Shown("HPBar1"));
         Assert.Null(Play.Shown("HPBar2"));
+        // The player sends the first laser home; a laser at a wall ends the game.
         var home = Home(O.FindObjectsOfType<LaunchSite>().First(s => s.isLaunching));
         Put(Nearest(home.cell), home.cell, home.nw);
         Play.Until(() => Play.Text("ScoreText") == "1");
@@ -67,6 +69,7 @@ public class PlayTests
         int score = int.Parse(Play.Text("ScoreText"));
         Assert.Equal("World Rank 1", Play.Text("WorldRankText"));
         Assert.Equal((score, false), (Z("sd_hiscore"), ZPlayerPrefs.HasKey("hiscore")));
+        // The sudden death board lists sudden death scores only (Ann has none).
         Do("click RankButton");
         Play.Until(() => Play.Shown("HiscoreRow(Clone)") != null);
         Assert.NotNull(Play.Shown("SuddenDeathModeLabel"));
@@ -78,6 +81,7 @@ public class PlayTests
     {
         Play.Start(1);
         Do("click NewGameButton", "wait 0.1");
+        // The game time stands still while a ghost asks for a move; following the ghosts brings every missile home.
         var game = GameController.instance;
         Assert.Equal((GameState.Tutorial, 0f), (game.gameState, Time.timeScale));
         float time = Time.time;
@@ -135,6 +139,8 @@ public class PlayTests
     [Fact]
     public void TheAIDebugFieldSteersFastMissilesIntoTheCentre()
     {
+        // The AI's worker thread keeps real time, which the tests' frames outrun: play with the accurate AI
+        // option (planned every frame). The player turns the gate the first missile needs; the AI turns it back.
         Play.Start(3, () => PlayerPrefs.SetInt("accurate_ai", 1));
         Do("click Reflector3", "wait 13");
         Assert.Equal(2, GameObject.Find("CenterAperture").GetComponent<Aperture>().missilesReceived);
@@ -160,10 +166,9 @@ public class PlayTests
             Play.Step(1);
             game.centerAperture.lasersReceived = gain;
             Play.Step(1);
-            Assert.Equal(("+" + gain, 3), (Play.Text("OneUpText"), game.gameModel.hp));
+            Assert.Equal(("+" + gain, 3, gain - 1), (Play.Text("OneUpText"), game.gameModel.hp, Z("ach_normal_5")));
         }
         Assert.Equal((true, 4, 0), Toast());
-        Assert.Equal(1, Z("ach_normal_5"));
 
         Play.Start(2, () => PlayerPrefs.SetInt("sudden_death", 1));
         GameController.instance.centerAperture.lasersReceived = 100;
@@ -186,12 +191,14 @@ public class PlayTests
             m.bounces = bounces;
             return m;
         }
+        // A laser standing clear of every obstacle lives on: the survivor counts after a second.
         Shoot(MissileType.Laser, new Vector2(.5f, 1.5f), Vector2.zero, 0);
         Play.Wait(.9f);
         Assert.Equal(0, Z("ach_normal_0"));
         Play.Wait(.2f);
         Assert.Equal(1, Z("ach_normal_0"));
 
+        // A fast missile into the centre or the teleporter (unlocked at 200) counts after two bounces; a wall never.
         game.centerAperture.missilesReceived = 200;
         Play.Step(1);
         Vector2 teleporter = Play.Find<Teleporter>().transform.position;
@@ -205,6 +212,7 @@ public class PlayTests
         Assert.Equal(new[] { false, true, false, false, true },
             new[] { Trick(Vector2.zero, 1), Trick(Vector2.zero, 2), Trick(new Vector2(5, 0), 2), Trick(teleporter, 1), Trick(teleporter, 2) });
 
+        // Music man: three visitors playing one note, not two.
         var visitors = O.FindObjectsOfType<Visitor>();
         var notes = MusicBox.instance.noteObjects;
         foreach (int onFirst in new[] { 2, 3 })
@@ -219,6 +227,7 @@ public class PlayTests
     public void TheAIBooksTheReflectorThatTurnsAMissileIntoTheCentre()
     {
         Play.Start(2);
+        // The first burst is one missile; the AI books the reflector to move to its turning cell, facing home.
         var site = O.FindObjectsOfType<LaunchSite>().Single(s => s.isLaunching);
         var home = Home(site);
         var booking = GameController.instance.aiController.GetPlan().Values.Single(r => r.missile != null);
@@ -248,10 +257,12 @@ public class PlayTests
             visitor.Move();
             return (visitor.transform.position.x, visitor.transform.position.y, visitor.vx, visitor.vy);
         }
+        // On a reflector: NE turns right to up and up to right, NW right to down and up to left.
         Assert.Equal((0f, 1f, 0, 1), Walk(false, 0, 1, 0));
         Assert.Equal((1f, 0f, 1, 0), Walk(false, 0, 0, 1));
         Assert.Equal((0f, -1f, 0, -1), Walk(true, 0, 1, 0));
         Assert.Equal((-1f, 0f, -1, 0), Walk(true, 0, 0, 1));
+        // A wall ahead sends it back a cell; a gate ahead lets it on; a gate being moved does not turn it.
         Assert.Equal((1f, 0f, -1, 0), Walk(true, 2, 1, 0));
         Assert.Equal((0f, 0f, -1, 0), Walk(true, 1, -1, 0));
         reflector.isRepositioning = true;
