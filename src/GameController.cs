@@ -175,7 +175,7 @@ public class GameController : MonoBehaviour {
 
     private Vector2 FindFreeGrid() {
         do {
-            var target = IndexToWorld(new GameSave.GateSave(Random.Range(0, 9), Random.Range(0, 5), false));
+            var target = DIYTutorialView.IndexToWorld(Random.Range(0, 9), Random.Range(0, 5));
             if (!System.Array.Exists(Physics2D.OverlapCircleAll(target, .1f), hit => hit.CompareTag("Obstacle"))) {
                 return target;
             }
