@@ -349,7 +349,8 @@ public class AIController : MonoBehaviour {
         Dictionary<Gate, GateReservation> plan = new Dictionary<Gate, GateReservation>();
         foreach (GateNode n in currentState.gateNodes) {
             GateReservation m = n.First();
-            if (m.missile != null && m.isPositioning && time < m.start + m.duration)
+            bool held = currentState.gateNodes.Exists(o => o != n && o.x == m.targetX && o.y == m.targetY);
+            if (m.missile != null && m.isPositioning && time < m.start + m.duration && !held)
                 plan[n.gate] = m;
             else
                 plan[n.gate] = new GateReservation();

@@ -19,6 +19,10 @@ public class AchievementToastView : MonoBehaviour
     public Text titleText;
     public Text placeholderText;
 
+    // The toast's own place and colours, read once so that a restarted fade-in still ends on them.
+    Vector2 toastPos;
+    Color borderColor, placeholderTextColor, placeholderBGColor, titleColor;
+
     void Awake()
     {
         // A second copy destroys itself, so instance keeps pointing at the first one.
@@ -29,6 +33,11 @@ public class AchievementToastView : MonoBehaviour
         }
         instance = this;
 
+        toastPos = GetComponent<RectTransform>().anchoredPosition;
+        borderColor = borderImage.color;
+        placeholderTextColor = placeholderText.color;
+        placeholderBGColor = placeholderImage.color;
+        titleColor = titleText.color;
         gameObject.SetActive(false);
     }
 
@@ -48,15 +57,7 @@ public class AchievementToastView : MonoBehaviour
 
     IEnumerator FadeInAnimation()
     {
-        var toastPos = GetComponent<RectTransform>().anchoredPosition;
-        toastPos.x += 30;
-        GetComponent<RectTransform>().anchoredPosition = toastPos;
-        toastPos.x -= 30;
-
-        var borderColor = borderImage.color;
-        var placeholderTextColor = placeholderText.color;
-        var placeholderBGColor = placeholderImage.color;
-        var titleColor = titleText.color;
+        GetComponent<RectTransform>().anchoredPosition = toastPos + new Vector2(30, 0);
 
         titleText.color = Color.clear;
         placeholderImage.color = Color.clear;

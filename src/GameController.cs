@@ -225,15 +225,15 @@ public class GameController : MonoBehaviour {
         if (PlayerPrefs.GetInt("has_save_file") == 0 || !PlayerPrefs.GetString("save_file_mode").Equals(ModeName())) {
             return null;
         }
-        GameSave save;
+        GameSave save = null;
         try {
             save = JsonUtility.FromJson<GameSave>(PlayerPrefs.GetString("save_file"));
         } catch (System.Exception e) {
             Debug.LogException(e);
-            return null;
         }
         if (save == null || save.hash != Hash(save)) {
-            Debug.Log("The saved game does not match its hash.");
+            Debug.Log("The saved game can't be read or does not match its hash: it is dropped.");
+            PlayerPrefs.SetInt("has_save_file", 0);
             return null;
         }
         return save;

@@ -2,7 +2,8 @@
  * Fills the leaderboard screen from a LeaderboardModel. UpdateView picks the rank for the first
  * widget and derives the percentile and medal tier from the world rank in the second. It shows the
  * regular or SD panel in the third, then sets the page, the arrows and the tab toggles. Every rank
- * text reads unranked when there is no local high score, whatever rank the model holds.
+ * text reads unranked when there is no local high score in the board's mode, whatever rank the
+ * model holds.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -39,6 +40,8 @@ public class LeaderboardView : MonoBehaviour
 
     public NameChangeView nameChangeView;
 
+    private string hiscoreKey = "hiscore";
+
     public int CalculateRowsPerPage()
     {
         rowsPerPage = tableView.CalculateItemsPerPage();
@@ -47,6 +50,7 @@ public class LeaderboardView : MonoBehaviour
 
     public void UpdateView(LeaderboardModel model)
     {
+        hiscoreKey = model.isSD ? "sd_hiscore" : "hiscore";
         // The login button replaces the table only on the friend tab, and only when the stored id
         // or the friends permission is missing.
         bool showFBLogin = (model.state == LeaderboardState.Friend)
@@ -107,7 +111,7 @@ public class LeaderboardView : MonoBehaviour
 
         // A rank below 1 means no rank yet and shows a dash; otherwise a rank of 12345 shows as
         // 12,345.
-        if (ZPlayerPrefs.GetInt("hiscore") < 1 || rank > total)
+        if (ZPlayerPrefs.GetInt(hiscoreKey) < 1 || rank > total)
         {
             playerRankText.text = I2.Loc.ScriptLocalization.Get("Leaderboard/ldbd_unranked").ToUpper();
         }
@@ -131,7 +135,7 @@ public class LeaderboardView : MonoBehaviour
     private void UpdateWidget2(int rank, int total)
     {
         // Player rank
-        if (ZPlayerPrefs.GetInt("hiscore") < 1 || rank > total)
+        if (ZPlayerPrefs.GetInt(hiscoreKey) < 1 || rank > total)
         {
             topRankText.text = I2.Loc.ScriptLocalization.Get("Leaderboard/ldbd_unranked").ToUpper();
             rankNameText.text = I2.Loc.ScriptLocalization.Get("Leaderboard/ldbd_untiered").ToUpper();
@@ -225,8 +229,7 @@ public class LeaderboardView : MonoBehaviour
             rightButton.SetActive(false);
             globalToggle.interactable = true;
 
-            // Here the player tab needs a high score in the current mode, while the loaded branch
-            // checks only the regular high score.
+            // Here, as in the loaded branch, the player tab needs a high score in the current mode.
             int score = 0;
             if (isSD)
             {
@@ -251,7 +254,7 @@ public class LeaderboardView : MonoBehaviour
             // ≥ 25.
             rightButton.SetActive(scores != null && start + rowsPerPage < total);
             globalToggle.interactable = scores != null;
-            playerToggle.interactable = scores != null && ZPlayerPrefs.GetInt("hiscore") > 0;
+            playerToggle.interactable = scores != null && ZPlayerPrefs.GetInt(hiscoreKey) > 0;
             friendToggle.interactable = scores != null;
             tableView.DisplayHiscore(scores, start, isSD);
         }

@@ -74,6 +74,8 @@ public class ServiceController : MonoBehaviour
                 callback?.Invoke(true, id);
             }
         }
+        // Ended: the next caller without an id asks again.
+        getIdCoroutine = null;
     }
 
     public void PostHiscore(PostHiscoreCallback callback)

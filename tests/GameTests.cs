@@ -128,6 +128,9 @@ public class GameTests
         Play.Run("click NewGameButton");
         Play.Step(2);
         Assert.Equal(("0", 2), (Play.Text("ScoreText"), Gates<Reflector>().Length));
+        // The refused save is dropped: the title offers a new game again.
+        Play.Load(1);
+        Assert.Equal("New Game", Play.Text("NewGameText"));
     }
 
     [Fact]
@@ -195,8 +198,9 @@ public class GameTests
         Play.Step(1);
         Play.Run("click PauseButton");
         string save = PlayerPrefs.GetString("save_file");
-        (int, int) Continued(string json, string mode = "NM")
+        (int, int) Continued(string json, string mode = "NM", int has = 1)
         {
+            PlayerPrefs.SetInt("has_save_file", has);
             PlayerPrefs.SetString("save_file", json);
             PlayerPrefs.SetString("save_file_mode", mode);
             Play.Load(2);
@@ -207,8 +211,7 @@ public class GameTests
         Assert.Equal((0, 3), Continued(Regex.Replace(save, "\"reflectors\":\\[[^\\]]*\\]", "\"reflectors\":[]")));
         Assert.Equal((0, 3), Continued(save, "SD"));
         Assert.Equal((0, 3), Continued("{"));
-        PlayerPrefs.SetInt("has_save_file", 0);
-        Assert.Equal((0, 3), Continued(save));
+        Assert.Equal((0, 3), Continued(save, has: 0));
     }
 
     static List<Missile> Missiles() =>

@@ -120,11 +120,52 @@ public class LeaderboardTests
         var printed = new StringWriter();
         var console = Console.Out;
         Console.SetOut(printed);
-        try { Do("click ShareButton"); }
+        try { Do("click ShareButton", "click FacebookShareButton"); }
         finally { Console.SetOut(console); }
         Assert.Contains("[FB] feed share:", printed.ToString());
         Assert.Contains("link=http://127.0.0.1/share", printed.ToString());
         Assert.Contains("I scored 0!", printed.ToString());
+    }
+
+    // A failed id request at the start does not keep later ones from asking again.
+    [Fact]
+    public void AnIdRequestThatFailedIsAskedAgainOnceTheServerAnswers()
+    {
+        Play.Start(1, () => ServiceController.SERVICE_URL = "http://127.0.0.1:1/api/service.php");
+        var printed = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(printed);
+        try
+        {
+            Do("click LeaderboardButton");
+            Play.Until(() => printed.ToString().Contains("Failed to get player score information."));
+        }
+        finally { Console.SetOut(console); }
+        Do("click CloseLeaderboardButton");
+        ServiceController.SERVICE_URL = Play.Server.Url;
+        Open();
+        Play.Until(() => ZPlayerPrefs.HasKey("network_id"));
+    }
+
+    // The sudden death board ranks the player by the sudden death hiscore, in the pages' order.
+    [Fact]
+    public void TheSuddenDeathBoardRanksByItsHiscoreAndTiesInThePagesOrder()
+    {
+        Play.Start(1, () =>
+        {
+            Play.OtherPlayer("Ace", 0, sd: 50);
+            for (int i = 1; i <= 10; i++) Play.OtherPlayer("T" + i, 0, sd: 20);
+            ZPlayerPrefs.SetInt("sd_hiscore", 20);
+            PlayerPrefs.SetInt("pending_hiscore", 1);
+        });
+        Uploaded();
+        Play.SetPaid(true);
+        Play.Load(1);
+        Do("click LeaderboardButton", "click SwitchModeButton");
+        Play.Until(() => Play.Text("PlayerRankText") == "12" && Rows().Length == 10);
+        Assert.Equal("TOP 100.00%", Play.Text("TopRankText"));
+        Do("click PlayerTab");
+        Play.Until(() => Rows().Contains("12 Anonymous 20"));
     }
 
     // UpdateView's rank texts and medal for a world rank: "rank|TOP percent|tier|stripe and particles".

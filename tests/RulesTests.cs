@@ -98,6 +98,22 @@ public class BookingTests
     }
 
     [Fact]
+    public void ThePlanHoldsBackAMoveIntoACellThatAnotherGateHolds()
+    {
+        GateNode.MoveTime = 0.1f;
+        var state = new BookingState(9, 5);
+        GateNode mover = NewGate(0, 0), holder = NewGate(3, 0);
+        state.gateNodes.AddRange(new[] { mover, holder });
+        var missile = NewMissile(MissileType.Slow, Vector2.zero, Vector2.right);
+        mover.Book(new GateReservation(missile, 0, 0, 3, 0, 2, 0.3f, false), out _, 0);
+        var ai = new GameObject("AI").AddComponent<AIController>();
+        typeof(AIController).GetField("currentState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(ai, state);
+        Assert.Null(ai.GetPlan()[mover.gate].missile);
+        holder.x = 4;
+        Assert.Equal(missile, ai.GetPlan()[mover.gate].missile);
+    }
+
+    [Fact]
     public void PriorityIsHighestForAMissileBoundForTheCentre()
     {
         var state = new BookingState(9, 5);

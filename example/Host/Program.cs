@@ -32,6 +32,9 @@ public static class Program
 
         Scenes.Register();
         SceneManager.LoadScene(scene);
+        // The scene loads at the end of the first frame and starts on the second: the first command sees it started.
+        Commands.Step();
+        Commands.Step();
         var commands = new Commands();
         if (fast) RunFast(commands);
         else RunPaced(commands);
@@ -44,7 +47,6 @@ public static class Program
     // Each command runs as soon as it is read, then one frame; other frames run only inside wait and drag.
     static void RunFast(Commands commands)
     {
-        Commands.Step();
         string line;
         while (!commands.QuitRequested && (line = Console.ReadLine()) != null)
         {

@@ -17,7 +17,8 @@
  *   Field:        Reflector (the AI's gates; click flips, drag moves)
  * Game (scene 2)
  *   PauseButton (hidden without premium or a Facebook id), ResumeButton, QuitButton, RetryButton,
- *   OverRetryButton, OverTitleButton, ShareButton, RankButton, and the leaderboard's names above.
+ *   OverRetryButton, OverTitleButton, ShareButton, RankButton, FacebookShareButton, ShareBackButton (share
+ *   view, opened by ShareButton), and the leaderboard's names above.
  *   Gates: Reflector, Inhibitor, Absorber (click flips / switches off; drag moves), Teleporter (drag).
  * AI debug (scene 3): Reflector1, Reflector2, Reflector3.
  * Objects sharing a name are told apart by "#2", "#3"... in the order `show` lists them.
@@ -135,9 +136,12 @@ public static class Scenes
         over.mainView = main.gameObject;
         Btn("OverRetryButton", main, gc.Retry);
         Btn("OverTitleButton", main, gc.ToTitle);
-        over.shareButton = Btn("ShareButton", main, gc.Share).gameObject.AddComponent<NoticeMeView>();
-        over.rankButton = Btn("RankButton", main, gc.OpenLeaderboard).gameObject.AddComponent<NoticeMeView>();
+        // Pressing a wobbling button puts it back at rest, as its own button event does in the engine.
+        over.shareButton = Btn("ShareButton", main, () => over.ShowShareUI(true), () => over.shareButton.StopAnimation()).gameObject.AddComponent<NoticeMeView>();
+        over.rankButton = Btn("RankButton", main, gc.OpenLeaderboard, () => over.rankButton.StopAnimation()).gameObject.AddComponent<NoticeMeView>();
         over.shareView = Hidden(Label("OverShare", over.transform, "Share your score")).gameObject;
+        Btn("FacebookShareButton", over.shareView.transform, gc.Share);
+        Btn("ShareBackButton", over.shareView.transform, () => over.ShowShareUI(false));
         Hidden(over);
 
         var diy = Add<DIYTutorialView>("DIYTutorial", null);
@@ -379,8 +383,8 @@ public static class Scenes
         o.gameVersionText = Label("VersionText", social.transform);
         o.gamesText = Label("GamesText", social.transform);
         o.avgText = Label("AverageText", social.transform);
-        social.upButton = Btn("SocialUpButton", t, social.PageUp).gameObject;
-        social.downButton = Btn("SocialDownButton", t, social.PageDown).gameObject;
+        social.upButton = Hidden(Btn("SocialUpButton", t, social.PageUp)).gameObject;
+        social.downButton = Hidden(Btn("SocialDownButton", t, social.PageDown)).gameObject;
 
         var premium = UI("PremiumOptions", t);
         tabs.premium = Hidden(premium).gameObject;

@@ -167,7 +167,8 @@ public class GameServer
                 Player player = Find(Int(p, "id"));
                 return new JObject
                 {
-                    ["rank"] = 1 + players.Count(x => score(x) > score(player)),
+                    // The player's place in the pages' order: by score, ties by id.
+                    ["rank"] = 1 + players.Count(x => score(x) > score(player) || score(x) == score(player) && x.id < player.id),
                     ["total"] = players.Count(x => score(x) > 0)
                 }.ToString(Formatting.None);
             }
