@@ -32,6 +32,17 @@ public class LeaderboardTests
 
     static void Uploaded() => Play.Until(() => PlayerPrefs.GetInt("pending_hiscore") == 0);
 
+    // Runs the steps with the console captured, and returns what they printed.
+    static string Printed(Action<StringWriter> steps)
+    {
+        var printed = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(printed);
+        try { steps(printed); }
+        finally { Console.SetOut(console); }
+        return printed.ToString();
+    }
+
     [Fact]
     public void LeaderboardPagesShowsRankAndTierRenamesAndSwitchesMode()
     {
@@ -117,14 +128,10 @@ public class LeaderboardTests
         PlayerPrefs.SetInt("tutorial_enabled", 0);
         Play.Load(2);
         Play.Until(() => Play.Shown("ShareButton") != null);
-        var printed = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(printed);
-        try { Do("click ShareButton", "click FacebookShareButton"); }
-        finally { Console.SetOut(console); }
-        Assert.Contains("[FB] feed share:", printed.ToString());
-        Assert.Contains("link=http://127.0.0.1/share", printed.ToString());
-        Assert.Contains("I scored 0!", printed.ToString());
+        string printed = Printed(_ => Do("click ShareButton", "click FacebookShareButton"));
+        Assert.Contains("[FB] feed share:", printed);
+        Assert.Contains("link=http://127.0.0.1/share", printed);
+        Assert.Contains("I scored 0!", printed);
     }
 
     // A failed id request at the start does not keep later ones from asking again.
@@ -132,15 +139,11 @@ public class LeaderboardTests
     public void AnIdRequestThatFailedIsAskedAgainOnceTheServerAnswers()
     {
         Play.Start(1, () => ServiceController.SERVICE_URL = "http://127.0.0.1:1/api/service.php");
-        var printed = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(printed);
-        try
+        Printed(printed =>
         {
             Do("click LeaderboardButton");
             Play.Until(() => printed.ToString().Contains("Failed to get player score information."));
-        }
-        finally { Console.SetOut(console); }
+        });
         Do("click CloseLeaderboardButton");
         ServiceController.SERVICE_URL = Play.Server.Url;
         Open();
