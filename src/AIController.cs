@@ -31,6 +31,7 @@ public class AIController : MonoBehaviour {
     private int lastMissileId = 0;
 
     private Thread computations;
+    private readonly object stateLock = new object();
     private float time;
 
     void Start() {
@@ -62,12 +63,14 @@ public class AIController : MonoBehaviour {
             StopMultithreading();
         }
         if (!multithread) ScheduleAll();
-        ErrorCorrection();
+        lock (stateLock) ErrorCorrection();
     }
 
     void FixedUpdate() {
-        ProcessInput();
-        if (assumesControl) Act();
+        lock (stateLock) {
+            ProcessInput();
+            if (assumesControl) Act();
+        }
     }
 
     void OnDestroy() {
@@ -113,21 +116,23 @@ public class AIController : MonoBehaviour {
     }
 
     public void RecalculateAll() {
-        currentState.Reset();
-        foreach (Transform subChild in managedReflectors) {
-            if (subChild == null) continue;
-            Reflector r = subChild.GetComponent<Reflector>();
-            if (r != null) { currentState.AddGate(r); }
-        }
-        foreach (Missile m in managedMissiles) {
-            missiles.Enqueue(m, currentState.EvaluatePriority(m, m.timeUntilLaunch, time));
+        lock (stateLock) {
+            currentState.Reset();
+            foreach (Transform subChild in managedReflectors) {
+                if (subChild == null) continue;
+                Reflector r = subChild.GetComponent<Reflector>();
+                if (r != null) { currentState.AddGate(r); }
+            }
+            foreach (Missile m in managedMissiles) {
+                missiles.Enqueue(m, currentState.EvaluatePriority(m, m.timeUntilLaunch, time));
+            }
         }
     }
 
     private void ScheduleAll() {
         if (multithread) {
             while (true) {
-                if (missiles.Count > 0) Schedule(missiles.Dequeue());
+                lock (stateLock) if (missiles.Count > 0) Schedule(missiles.Dequeue());
                 Thread.Sleep(50);
             }
         } else {
@@ -136,7 +141,7 @@ public class AIController : MonoBehaviour {
     }
 
     public void ForceScheduleAll() {
-        while (missiles.Count > 0) Schedule(missiles.Dequeue());
+        lock (stateLock) while (missiles.Count > 0) Schedule(missiles.Dequeue());
     }
 
     private void Schedule(Missile m) {
@@ -304,8 +309,8 @@ public class AIController : MonoBehaviour {
                                         GridReservation r3 = new GridReservation(m, g, otherT, minBookTime);
                                         GateReservation r4 = new GateReservation(m, hitX, hitY, hitX, hitY,
                                             otherT, minBookTime, turned);
-                                        HashSet<Missile> disruptedCurr2 = newState.gridNodes[hitX, hitY].Book(r3);
-                                        HashSet<Missile> disruptedMe2 = otherMtoG.Book(r4, out float otherGateReturn, time);
+                                        HashSet<Missile> disruptedCurr2 = finalState.gridNodes[hitX, hitY].Book(r3);
+                                        HashSet<Missile> disruptedMe2 = finalState.gateNodes[newState.gateNodes.IndexOf(otherMtoG)].Book(r4, out float otherGateReturn, time);
 
                                         if (disruptedMe2 == null) continue;
                                         disruptedCurr2.UnionWith(disruptedMe2);
@@ -319,10 +324,10 @@ public class AIController : MonoBehaviour {
                                         }
                                         if (disruptedSum2 + gateN.disrupted + 0.01f >= 1.0f / priority) continue;
 
-                                        PathNode finalPath = new PathNode(gateN.g + 2 * minBookTime + disruptedSum + gateCostFactor * otherGateReturn,
+                                        PathNode finalPath = new PathNode(gateN.g + 2 * minBookTime + disruptedSum2 + gateCostFactor * otherGateReturn,
                                             gateH, finalState, newDirection, nextX, nextY, gateT);
                                         finalPath.disrupted = gateN.disrupted + disruptedSum2;
-                                        finalPath.disruptedMissiles.UnionWith(disruptedCurr);
+                                        finalPath.disruptedMissiles.UnionWith(disruptedCurr2);
                                         finalPath.disruptedMissiles.UnionWith(gateN.disruptedMissiles);
                                         nodes.Add(finalPath);
                                     }

@@ -85,7 +85,7 @@ public class BookingState : ICloneable {
                 nodeX += Mathf.RoundToInt(nDir.x);
                 nodeY += Mathf.RoundToInt(nDir.y);
             }
-            cachedPosition = IndexToWorld(nodeX, nodeY);
+            cachedPosition = IndexToWorld(nodeX, nodeY) + dir.normalized;
 
             mLastTime += 0.05f;
         }
@@ -121,6 +121,7 @@ public class BookingState : ICloneable {
 
     public void Replace(BookingState copy) {
         gridNodes = copy.gridNodes;
+        gateNodes = copy.gateNodes;
         foreach (GateNode n in copy.gateNodes) {
             Debug.Log(n);
         }

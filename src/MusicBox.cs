@@ -60,7 +60,7 @@ public class MusicBox : MonoBehaviour {
 	public void AddVisitor() {
 		int x = Random.Range(0, gameWidth);
 		int y = Random.Range(0, gameHeight);
-		float r = Random.Range(0, 3) * Mathf.PI / 2f;
+		float r = Random.Range(0, 4) * Mathf.PI / 2f;
 		var visitor = Instantiate(visitorPrefab, transform);
 		visitor.transform.position = new Vector2(origin.x+x, origin.y+y);
 		visitor.vx = (int)Mathf.Cos(r);
@@ -72,7 +72,7 @@ public class MusicBox : MonoBehaviour {
 
 	private void Update()
 	{
-		passedTime += Time.fixedDeltaTime;
+		passedTime += Time.unscaledDeltaTime;
 		if (passedTime > 60f / bpm)
 		{
 			passedTime -= 60f / bpm;
@@ -91,8 +91,8 @@ public class MusicBox : MonoBehaviour {
 	}
 
 	public void RandomNote() {
-		int x = Random.Range(0, gameWidth - 1);
-		int y = Random.Range(0, gameHeight - 1);
+		int x = Random.Range(0, gameWidth);
+		int y = Random.Range(0, gameHeight);
 
 		Vector2 here = new Vector2(origin.x + x, origin.y + y);
 		RaycastHit2D[] hits = Physics2D.RaycastAll(here, Vector2.zero);
@@ -134,6 +134,6 @@ public class MusicBox : MonoBehaviour {
 
 	private void OnDestroy()
 	{
-		instance = null;
+		if (instance == this) instance = null;
 	}
 }

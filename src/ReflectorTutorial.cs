@@ -89,8 +89,7 @@ public class ReflectorTutorial : Tutorial
     {
         launchSite1.CancelLaunch();
         launchSite2.CancelLaunch();
-        StopCoroutine(Anim1(0));
-        StopCoroutine(Anim2(0));
+        StopAllCoroutines();
         reflector.transform.position = new Vector2(20, 1);
         reflector.orientationNW = false;
     }

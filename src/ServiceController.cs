@@ -14,6 +14,9 @@ public class ServiceController : MonoBehaviour
     private Coroutine getIdCoroutine;
     private Coroutine getHiscoreCoroutine;
     private Coroutine findHiscoreCoroutine;
+    private Coroutine postHiscoreCoroutine;
+    private Coroutine findHistarCoroutine;
+    private Coroutine getFriendHiscoreCoroutine;
 
     public delegate void GetNetworkIdCallback(bool successful, int id);
     public delegate void PostHiscoreCallback(bool successful);
@@ -58,7 +61,7 @@ public class ServiceController : MonoBehaviour
         {
             yield return request.SendWebRequest();
             
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 callback?.Invoke(false, -1);
             }
@@ -87,8 +90,11 @@ public class ServiceController : MonoBehaviour
             ZPlayerPrefs.GetInt("trophy_points"), 
             "");
 
-        StopCoroutine(PostHiscoreRoutine(hiscore, callback));
-        StartCoroutine(PostHiscoreRoutine(hiscore, callback));
+        if (postHiscoreCoroutine != null)
+        {
+            StopCoroutine(postHiscoreCoroutine);
+        }
+        postHiscoreCoroutine = StartCoroutine(PostHiscoreRoutine(hiscore, callback));
     }
 
     private IEnumerator PostHiscoreRoutine(Hiscore hiscore, PostHiscoreCallback callback)
@@ -133,7 +139,7 @@ public class ServiceController : MonoBehaviour
         {
             yield return request.SendWebRequest();
             
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log(request.error);
                 callback(false);
@@ -193,7 +199,7 @@ public class ServiceController : MonoBehaviour
         {
             yield return request.SendWebRequest();
             
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log(request.error);
                 callback(false, -1, -1);
@@ -208,8 +214,11 @@ public class ServiceController : MonoBehaviour
 
     public void FindHistar(FindHistarCallback callback)
     {
-        StopCoroutine(FindHistarRoutine(callback));
-        StartCoroutine(FindHistarRoutine(callback));
+        if (findHistarCoroutine != null)
+        {
+            StopCoroutine(findHistarCoroutine);
+        }
+        findHistarCoroutine = StartCoroutine(FindHistarRoutine(callback));
     }
     
     private IEnumerator FindHistarRoutine(FindHistarCallback callback)
@@ -238,7 +247,7 @@ public class ServiceController : MonoBehaviour
         {
             yield return request.SendWebRequest();
             
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log(request.error);
                 callback(false, -1);
@@ -278,7 +287,7 @@ public class ServiceController : MonoBehaviour
         {
             yield return request.SendWebRequest();
             
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log(request.error);
                 callback(false, null);
@@ -319,8 +328,11 @@ public class ServiceController : MonoBehaviour
 
     public void GetFriendHiscore(List<string> ids, bool isSD, GetFriendHiscoreCallback callback)
     {
-        StopCoroutine(GetFriendHiscoreRoutine(ids, isSD, callback));
-        StartCoroutine(GetFriendHiscoreRoutine(ids, isSD, callback));
+        if (getFriendHiscoreCoroutine != null)
+        {
+            StopCoroutine(getFriendHiscoreCoroutine);
+        }
+        getFriendHiscoreCoroutine = StartCoroutine(GetFriendHiscoreRoutine(ids, isSD, callback));
     }
     
     private IEnumerator GetFriendHiscoreRoutine(List<string> fbIds, bool isSD, GetFriendHiscoreCallback callback)
@@ -345,7 +357,7 @@ public class ServiceController : MonoBehaviour
         {
             yield return request.SendWebRequest();
 
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log("Unable to fetch friend hiscore: " + request.error);
                 callback(false, null);

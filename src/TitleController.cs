@@ -228,8 +228,8 @@ public class TitleController : MonoBehaviour {
     private Vector2 FindFreeGrid() {
         var maxCoord = new Vector2(9, 5);
         do {
-            var coordX = Random.Range(0, (int) maxCoord.x - 1);
-            var coordY = Random.Range(0, (int) maxCoord.y - 1);
+            var coordX = Random.Range(0, (int) maxCoord.x);
+            var coordY = Random.Range(0, (int) maxCoord.y);
             var target = new Vector2((1 - maxCoord.x) / 2 + coordX, (1 - maxCoord.y) / 2 + coordY);
             var hit = Physics2D.Raycast(target, Vector2.up, .1f);
 

@@ -128,11 +128,13 @@ public class PlayTests
         var visitors = O.FindObjectsOfType<Visitor>();
         Assert.Equal(4, visitors.Length);
         Beat(visitors);
+        float beat = Time.unscaledTime;
         var visitor = visitors.First(v => !Physics2D.OverlapCircleAll(v.transform.position, .1f).Any(c => c.CompareTag("Obstacle")));
         Vector2 at = visitor.transform.position;
         Put(Nearest(at), at, true);
         bool across = visitor.vx != 0;
         Beat(visitors);
+        Assert.Equal(60f / MusicBox.instance.bpm, Time.unscaledTime - beat, 1);
         Assert.Equal((across, across), (visitor.vx == 0, visitor.transform.position.x == at.x));
     }
 

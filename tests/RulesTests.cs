@@ -113,6 +113,35 @@ public class BookingTests
         Assert.Equal(missile, ai.GetPlan()[mover.gate].missile);
     }
 
+    // A missile that turns in a cell another gate sits in books that gate out of the way as well; the
+    // missile that gate was held for is planned again.
+    [Fact]
+    public void AGateSittingInTheTurningCellIsBookedAway()
+    {
+        GateNode.MoveTime = 0.1f;
+        GateNode.TurnTime = 1f;
+        var state = new BookingState(9, 5);
+        GateNode mover = NewGate(3, 1), sitter = NewGate(4, 0);
+        sitter.gate.orientationNW = true;
+        var held = NewMissile(MissileType.Slow, new Vector2(-4, 0), Vector2.right);
+        sitter.Book(new GateReservation(held, 4, 0, 4, 0, .4f, .3f, true), out _, 0);
+        state.gateNodes.AddRange(new[] { mover, sitter });
+        var ai = new GameObject("AI").AddComponent<AIController>();
+        (ai.gameWidth, ai.gameHeight) = (9, 5);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var current = typeof(AIController).GetField("currentState", flags);
+        current.SetValue(ai, state);
+        var missile = NewMissile(MissileType.Slow, new Vector2(-1, -2), Vector2.right);
+        typeof(AIController).GetMethod("Schedule", flags).Invoke(ai, new object[] { missile });
+        var booked = (BookingState)current.GetValue(ai);
+        booked.gateNodes[0].PositionAt(5, out int x, out int y);
+        booked.gateNodes[1].PositionAt(5, out int sx, out int sy);
+        Assert.Equal((4, 0), (x, y));
+        Assert.NotEqual((4, 0), (sx, sy));
+        Assert.Equal(missile, booked.gridNodes[sx, sy].Find(.5f).missile);
+        Assert.True(((Priority_Queue.SimplePriorityQueue<Missile>)typeof(AIController).GetField("missiles", flags).GetValue(ai)).Contains(held));
+    }
+
     [Fact]
     public void PriorityIsHighestForAMissileBoundForTheCentre()
     {
@@ -121,6 +150,10 @@ public class BookingTests
         var wall = NewMissile(MissileType.Slow, new Vector2(-4, 1), Vector2.left);
         Assert.Equal(10f, state.EvaluatePriority(home, 0, 0));
         Assert.Equal(1.125f, state.EvaluatePriority(wall, 0, 0), 3);
+        // A laser turned off the grid by a gate is gone a step later.
+        var laser = NewMissile(MissileType.Laser, new Vector2(-4, 2), Vector2.right);
+        state.gridNodes[2, 4].Book(new GridReservation(wall, NewGate(2, 4), 0, 1));
+        Assert.Equal(0.05f, state.EvaluatePriority(laser, 0, 0), 3);
 
         state.WorldToIndex(new Vector2(-4, -2), out int x, out int y);
         Assert.Equal((0, 0), (x, y));

@@ -48,10 +48,13 @@ public class ServiceTests
         Assert.Equal(new[] { "Me & you", "Ann" }, System.Array.ConvertAll(friends, h => h.name));
     }
 
-    [Fact]
-    public void AFailedRequestAnswersFalseAndKeepsTheUploadPending()
+    // No server answers at the first address; the server answers the second with an HTTP error.
+    [Theory]
+    [InlineData("http://127.0.0.1:1/api/service.php")]
+    [InlineData("/gone")]
+    public void AFailedRequestAnswersFalseAndKeepsTheUploadPending(string url)
     {
-        ServiceController.SERVICE_URL = "http://127.0.0.1:1/api/service.php";
+        ServiceController.SERVICE_URL = url.StartsWith("/") ? Play.Server.Url + url : url;
         PlayerPrefs.SetInt("pending_hiscore", 1);
         ZPlayerPrefs.SetInt("hiscore", 30);
 
