@@ -201,7 +201,8 @@ public class LeaderboardTests
         Assert.Equal("1,000,001|TOP 50.00%|BRONZE 1 Tier|1-", Show(1000001, 2000002));
     }
 
-    // The friend tab opens on the page holding the player, shows the friend rank, and pages the friends.
+    // The friend tab opens on the page holding the player, shows the friend rank, and pages the friends;
+    // after a mode switch it lists the friends by that mode's scores.
     [Fact]
     public void TheFriendTabOpensOnThePlayersPageAndPagesTheFriends()
     {
@@ -217,6 +218,8 @@ public class LeaderboardTests
             PlayerPrefs.SetInt("pending_hiscore", 1);
         });
         Uploaded();
+        Play.SetPaid(true);
+        Play.Load(1);
         Open();
         Play.Until(() => Play.Text("PlayerRankText") == "14");
         Do("click FriendTab");
@@ -228,5 +231,9 @@ public class LeaderboardTests
         Assert.Equal(new[] { "1 F12 120", "10 F3 30" }, new[] { Rows()[0], Rows()[9] });
         Do("click LeaderboardNextButton");
         Assert.Equal(3, Rows().Length);
+        Do("click SwitchModeButton");
+        Play.Until(() => Play.Shown("LoadingText") == null);
+        Do("click FriendTab");
+        Play.Until(() => Rows().FirstOrDefault() == "11 F11 0");
     }
 }
