@@ -59,6 +59,16 @@ public class BookingTests
         return missile;
     }
 
+    const System.Reflection.BindingFlags Hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+
+    // An AI that plans from the given booking state.
+    static AIController NewAI(BookingState state)
+    {
+        var ai = new GameObject("AI").AddComponent<AIController>();
+        typeof(AIController).GetField("currentState", Hidden).SetValue(ai, state);
+        return ai;
+    }
+
     static GateNode NewGate(int x, int y)
     {
         var reflector = new GameObject("Reflector").AddComponent<Reflector>();
@@ -106,8 +116,7 @@ public class BookingTests
         state.gateNodes.AddRange(new[] { mover, holder });
         var missile = NewMissile(MissileType.Slow, Vector2.zero, Vector2.right);
         mover.Book(new GateReservation(missile, 0, 0, 3, 0, 2, 0.3f, false), out _, 0);
-        var ai = new GameObject("AI").AddComponent<AIController>();
-        typeof(AIController).GetField("currentState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(ai, state);
+        var ai = NewAI(state);
         Assert.Null(ai.GetPlan()[mover.gate].missile);
         holder.x = 4;
         Assert.Equal(missile, ai.GetPlan()[mover.gate].missile);
@@ -126,20 +135,17 @@ public class BookingTests
         var held = NewMissile(MissileType.Slow, new Vector2(-4, 0), Vector2.right);
         sitter.Book(new GateReservation(held, 4, 0, 4, 0, .4f, .3f, true), out _, 0);
         state.gateNodes.AddRange(new[] { mover, sitter });
-        var ai = new GameObject("AI").AddComponent<AIController>();
+        var ai = NewAI(state);
         (ai.gameWidth, ai.gameHeight) = (9, 5);
-        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-        var current = typeof(AIController).GetField("currentState", flags);
-        current.SetValue(ai, state);
         var missile = NewMissile(MissileType.Slow, new Vector2(-1, -2), Vector2.right);
-        typeof(AIController).GetMethod("Schedule", flags).Invoke(ai, new object[] { missile });
-        var booked = (BookingState)current.GetValue(ai);
+        typeof(AIController).GetMethod("Schedule", Hidden).Invoke(ai, new object[] { missile });
+        var booked = (BookingState)typeof(AIController).GetField("currentState", Hidden).GetValue(ai);
         booked.gateNodes[0].PositionAt(5, out int x, out int y);
         booked.gateNodes[1].PositionAt(5, out int sx, out int sy);
         Assert.Equal((4, 0), (x, y));
         Assert.NotEqual((4, 0), (sx, sy));
         Assert.Equal(missile, booked.gridNodes[sx, sy].Find(.5f).missile);
-        Assert.True(((Priority_Queue.SimplePriorityQueue<Missile>)typeof(AIController).GetField("missiles", flags).GetValue(ai)).Contains(held));
+        Assert.True(((Priority_Queue.SimplePriorityQueue<Missile>)typeof(AIController).GetField("missiles", Hidden).GetValue(ai)).Contains(held));
     }
 
     [Fact]
