@@ -292,11 +292,11 @@ public class AIController : MonoBehaviour {
                     gateN.disruptedMissiles.UnionWith(curr.disruptedMissiles);
 
                     bool hitGate = false;
-                    foreach (GateNode otherMtoG in newState.gateNodes) {
-                        if (otherMtoG == g) { continue; }
+                    foreach (GateNode otherGate in newState.gateNodes) {
+                        if (otherGate == g) { continue; }
                         float otherT = curr.t - minBookTime;
-                        bool turned = otherMtoG.OrientationAt(otherT);
-                        otherMtoG.PositionAt(otherT, out int otherX, out int otherY);
+                        bool isNW = otherGate.OrientationAt(otherT);
+                        otherGate.PositionAt(otherT, out int otherX, out int otherY);
                         if (otherX == curr.x && otherY == curr.y) {
                             hitGate = true;
                             for (int nx = -1; nx < 2; ++nx) {
@@ -308,9 +308,9 @@ public class AIController : MonoBehaviour {
                                         BookingState finalState = newState.Clone() as BookingState;
                                         GridReservation r3 = new GridReservation(m, g, otherT, minBookTime);
                                         GateReservation r4 = new GateReservation(m, hitX, hitY, hitX, hitY,
-                                            otherT, minBookTime, turned);
+                                            otherT, minBookTime, isNW);
                                         HashSet<Missile> disruptedCurr2 = finalState.gridNodes[hitX, hitY].Book(r3);
-                                        HashSet<Missile> disruptedMe2 = finalState.gateNodes[newState.gateNodes.IndexOf(otherMtoG)].Book(r4, out float otherGateReturn, time);
+                                        HashSet<Missile> disruptedMe2 = finalState.gateNodes[newState.gateNodes.IndexOf(otherGate)].Book(r4, out float otherGateReturn, time);
 
                                         if (disruptedMe2 == null) continue;
                                         disruptedCurr2.UnionWith(disruptedMe2);
@@ -353,10 +353,10 @@ public class AIController : MonoBehaviour {
     public Dictionary<Gate, GateReservation> GetPlan() {
         Dictionary<Gate, GateReservation> plan = new Dictionary<Gate, GateReservation>();
         foreach (GateNode n in currentState.gateNodes) {
-            GateReservation m = n.First();
-            bool held = currentState.gateNodes.Exists(o => o != n && o.x == m.targetX && o.y == m.targetY);
-            if (m.missile != null && m.isPositioning && time < m.start + m.duration && !held)
-                plan[n.gate] = m;
+            GateReservation first = n.First();
+            bool held = currentState.gateNodes.Exists(o => o != n && o.x == first.targetX && o.y == first.targetY);
+            if (first.missile != null && first.isPositioning && time < first.start + first.duration && !held)
+                plan[n.gate] = first;
             else
                 plan[n.gate] = new GateReservation();
         }

@@ -50,11 +50,11 @@ public class BookingState : ICloneable {
                 if (newNodeX == gW / 2 && newNodeY == gH / 2) return 10f;
                 GridReservation r = gridNodes[newNodeX, newNodeY].Find(time + mLastTime);
                 if (r.gate != null) {
-                    bool isHit = r.gate.Find(time + mLastTime).isOrientationNW;
+                    bool isNW = r.gate.Find(time + mLastTime).isOrientationNW;
                     if (Mathf.Abs(dir.x) > 0.01f) {
-                        dir = new Vector2(0, (isHit ? -1 : 1) * dir.x);
+                        dir = new Vector2(0, (isNW ? -1 : 1) * dir.x);
                     } else {
-                        dir = new Vector2((isHit ? -1 : 1) * dir.y, 0);
+                        dir = new Vector2((isNW ? -1 : 1) * dir.y, 0);
                     }
                 }
                 finalPosition = cachedPosition + dir.normalized;
@@ -70,16 +70,16 @@ public class BookingState : ICloneable {
             WorldToIndex(cachedPosition, out int nodeX, out int nodeY);
             Vector2 nDir = dir.normalized;
 
-            for (int direvos = 0; direvos < Mathf.Max(gW, gH); ++direvos) {
+            for (int step = 0; step < Mathf.Max(gW, gH); ++step) {
                 if (nodeX < 0 || nodeX >= gW || nodeY < 0 || nodeY >= gH) return Mathf.Min(mLastTime, 10f);
                 if (nodeX == gW / 2 && nodeY == gH / 2) return 10f;
                 GridReservation r = gridNodes[nodeX, nodeY].Find(time + mLastTime);
                 if (r.gate != null) {
-                    bool turned = r.gate.Find(time + mLastTime).isOrientationNW;
+                    bool isNW = r.gate.Find(time + mLastTime).isOrientationNW;
                     if (Mathf.Abs(dir.x) > 0.01f) {
-                        dir = new Vector2(0, (turned ? -1 : 1) * dir.x); break;
+                        dir = new Vector2(0, (isNW ? -1 : 1) * dir.x); break;
                     } else {
-                        dir = new Vector2((turned ? -1 : 1) * dir.y, 0); break;
+                        dir = new Vector2((isNW ? -1 : 1) * dir.y, 0); break;
                     }
                 }
                 nodeX += Mathf.RoundToInt(nDir.x);
@@ -109,14 +109,9 @@ public class BookingState : ICloneable {
         foreach (GateNode g in gateNodes) {
             g.Remove(m);
         }
-        GridNode[,] nodes = gridNodes;
-        int uW = nodes.GetUpperBound(0);
-        int uH = nodes.GetUpperBound(1);
-        int lW = nodes.GetLowerBound(0);
-        int lH = nodes.GetLowerBound(1);
-        for (int i = lW; i <= uW; ++i)
-            for (int j = lH; j <= uH; ++j)
-                nodes[i, j].Remove(m);
+        foreach (GridNode node in gridNodes) {
+            node.Remove(m);
+        }
     }
 
     public void Replace(BookingState copy) {
@@ -129,11 +124,11 @@ public class BookingState : ICloneable {
 
     public object Clone() {
         BookingState c = new BookingState();
-        int uW = gridNodes.GetLength(0);
-        int uH = gridNodes.GetLength(1);
-        c.gridNodes = new GridNode[uW, uH];
-        for (int i = 0; i < uW; ++i)
-            for (int j = 0; j < uH; ++j)
+        int gW = gridNodes.GetLength(0);
+        int gH = gridNodes.GetLength(1);
+        c.gridNodes = new GridNode[gW, gH];
+        for (int i = 0; i < gW; ++i)
+            for (int j = 0; j < gH; ++j)
                 c.gridNodes[i, j] = (GridNode)gridNodes[i, j].Clone();
         foreach (GateNode g in gateNodes) {
             c.gateNodes.Add((GateNode)g.Clone());
@@ -142,16 +137,16 @@ public class BookingState : ICloneable {
     }
 
     public void WorldToIndex(Vector2 worldPos, out int x, out int y) {
-        int uW = gridNodes.GetLength(0);
-        int uH = gridNodes.GetLength(1);
-        x = Mathf.RoundToInt(worldPos.x) + uW / 2;
-        y = Mathf.RoundToInt(worldPos.y) + uH / 2;
+        int gW = gridNodes.GetLength(0);
+        int gH = gridNodes.GetLength(1);
+        x = Mathf.RoundToInt(worldPos.x) + gW / 2;
+        y = Mathf.RoundToInt(worldPos.y) + gH / 2;
     }
 
     public Vector2 IndexToWorld(int x, int y) {
-        int uW = gridNodes.GetLength(0);
-        int uH = gridNodes.GetLength(1);
-        return new Vector2(x - uW / 2, y - uH / 2);
+        int gW = gridNodes.GetLength(0);
+        int gH = gridNodes.GetLength(1);
+        return new Vector2(x - gW / 2, y - gH / 2);
     }
 
     public override string ToString() {

@@ -16,17 +16,17 @@ public class GateNode : ScheduleNode, ICloneable {
         LinkedListNode<GateReservation> node = reservations.First;
         int prevX = x;
         int prevY = y;
-        bool turned = gate.orientationNW;
+        bool isNW = gate.orientationNW;
         while (node != null) {
-            GateReservation val = node.Value;
-            float tTime = val.isOrientationNW != turned ? TurnTime : 0;
-            float newDuration = Steps(prevX, prevY, val.targetX, val.targetY) * MoveTime + tTime;
-            GateReservation newReservation = new GateReservation(val.missile, prevX, prevY, val.targetX, val.targetY,
-                val.start - newDuration, newDuration, val.isOrientationNW) { isPositioning = true };
+            GateReservation booking = node.Value;
+            float turnTime = booking.isOrientationNW != isNW ? TurnTime : 0;
+            float newDuration = Steps(prevX, prevY, booking.targetX, booking.targetY) * MoveTime + turnTime;
+            GateReservation newReservation = new GateReservation(booking.missile, prevX, prevY, booking.targetX, booking.targetY,
+                booking.start - newDuration, newDuration, booking.isOrientationNW) { isPositioning = true };
             reservations.AddBefore(node, newReservation);
-            prevX = val.targetX;
-            prevY = val.targetY;
-            turned = val.isOrientationNW;
+            prevX = booking.targetX;
+            prevY = booking.targetY;
+            isNW = booking.isOrientationNW;
             node = node.Next;
         }
     }
@@ -121,17 +121,17 @@ public class GateNode : ScheduleNode, ICloneable {
             break;
         }
 
-        LinkedListNode<GateReservation> lln;
+        LinkedListNode<GateReservation> added;
         if (cursor == null) {
-            lln = reservations.AddLast(r);
+            added = reservations.AddLast(r);
         } else {
-            lln = reservations.AddBefore(cursor, r);
+            added = reservations.AddBefore(cursor, r);
         }
         Remove(disrupted);
 
-        LinkedListNode<GateReservation> lln2 = lln.Previous;
-        if (lln2 == null || lln2.Value.missile != r.missile || !lln2.Value.isPositioning) lln2 = null;
-        travelTime = lln2 != null ? lln2.Value.duration : 0;
+        LinkedListNode<GateReservation> positioning = added.Previous;
+        if (positioning == null || positioning.Value.missile != r.missile || !positioning.Value.isPositioning) positioning = null;
+        travelTime = positioning != null ? positioning.Value.duration : 0;
         if (r.start - travelTime < time) {
             travelTime = 0;
             return null;
@@ -160,27 +160,27 @@ public class GateNode : ScheduleNode, ICloneable {
     }
 
     public void Remove(ICollection<Missile> conflicts) {
-        LinkedListNode<GateReservation> cr = reservations.First;
-        while (cr != null) {
-            if (cr.Value.isPositioning || conflicts.Contains(cr.Value.missile)) {
-                LinkedListNode<GateReservation> auxCr = cr;
-                cr = cr.Next;
-                reservations.Remove(auxCr);
+        LinkedListNode<GateReservation> node = reservations.First;
+        while (node != null) {
+            if (node.Value.isPositioning || conflicts.Contains(node.Value.missile)) {
+                LinkedListNode<GateReservation> removed = node;
+                node = node.Next;
+                reservations.Remove(removed);
                 continue;
             }
-            cr = cr.Next;
+            node = node.Next;
         }
         FixMovement();
     }
 
     public bool OrientationAt(float t) {
-        bool turned = gate.orientationNW;
+        bool isNW = gate.orientationNW;
         for (LinkedListNode<GateReservation> curr = reservations.First; curr != null; curr = curr.Next) {
             if (curr.Value.start > t) break;
             if (curr.Value.isPositioning) continue;
-            turned = curr.Value.isOrientationNW;
+            isNW = curr.Value.isOrientationNW;
         }
-        return turned;
+        return isNW;
     }
 
     public void PositionAt(float t, out int x, out int y) {
@@ -197,31 +197,31 @@ public class GateNode : ScheduleNode, ICloneable {
     public void MarkTurned(float t) {
         for (LinkedListNode<GateReservation> curr = reservations.First; curr != null; curr = curr.Next) {
             if (curr.Value.start <= t && curr.Value.start + curr.Value.duration >= t) {
-                GateReservation r2 = curr.Value;
-                r2.turned = true;
-                curr.Value = r2;
+                GateReservation r = curr.Value;
+                r.turned = true;
+                curr.Value = r;
                 return;
             }
         }
     }
 
     public object Clone() {
-        GateNode r = new GateNode() {
+        GateNode clone = new GateNode() {
             x = this.x,
             y = this.y,
             gate = this.gate,
             reenableCoroutine = this.reenableCoroutine
         };
         for (LinkedListNode<GateReservation> curr = reservations.First; curr != null; curr = curr.Next) {
-            r.reservations.AddLast(curr.Value);
+            clone.reservations.AddLast(curr.Value);
         }
-        return r;
+        return clone;
     }
 
     public static int Steps(int sx, int sy, int gx, int gy) {
-        int lx = Mathf.Abs(gx - sx);
-        int ly = Mathf.Abs(gy - sy);
-        return Mathf.Max(lx, ly);
+        int dx = Mathf.Abs(gx - sx);
+        int dy = Mathf.Abs(gy - sy);
+        return Mathf.Max(dx, dy);
     }
 
     public override string ToString() {

@@ -17,19 +17,18 @@ public class PathNode : PriorityQueue.FastPriorityQueueNode
 
     public PathNode() { }
 
-    public PathNode(float g, float h, BookingState s, Vector2 d, int x, int y, float t)
+    public PathNode(float g, float h, BookingState state, Vector2 direction, int x, int y, float t)
     {
         this.g = g;
         this.h = h;
-        this.state = s;
-        this.direction = d;
+        this.state = state;
+        this.direction = direction;
         this.x = x;
         this.y = y;
         this.t = t;
     }
 
-    override
-    public string ToString()
+    public override string ToString()
     {
         return string.Format("[PathNode]\ng:{0:N}\th:{1:N}\t({2},{7})->({3},{4})\tt:{5}\td:{6}\n", g, h, Mathf.RoundToInt(x - direction.x), x, y, t, disrupted, Mathf.RoundToInt(y - direction.y))
             + state.ToString()
