@@ -126,10 +126,9 @@ public class AchievementStore : MonoBehaviour
         {
             achievement = normalAchievements[id];
         }
-        // Here shouldProgress holds whether the achievement is already complete; if it is, the
-        // counters stop growing.
-        bool shouldProgress = ZPlayerPrefs.GetInt(achievement.playerPrefKey) > 0;
-        if (shouldProgress)
+        // Once the achievement is complete, the counters stop growing.
+        bool isComplete = ZPlayerPrefs.GetInt(achievement.playerPrefKey) > 0;
+        if (isComplete)
         {
             return;
         }
@@ -139,7 +138,7 @@ public class AchievementStore : MonoBehaviour
         string prefKeyToIncrement = achievement.progressPrefKeys[progressKeyId];
         ZPlayerPrefs.SetInt(prefKeyToIncrement, ZPlayerPrefs.GetInt(prefKeyToIncrement) + amount);
 
-        shouldProgress = true;
+        isComplete = true;
         // All goals must be met: with goals [10, 5] and counters at 10 and 4 nothing happens, and
         // adding 1 to the second counter completes the achievement.
         for (int i = 0; i < achievement.progressGoal.Length; i++)
@@ -147,12 +146,12 @@ public class AchievementStore : MonoBehaviour
             int goal = achievement.progressGoal[i];
             if (ZPlayerPrefs.GetInt(achievement.progressPrefKeys[i]) < goal)
             {
-                shouldProgress = false;
+                isComplete = false;
                 break;
             }
         }
 
-        if (shouldProgress)
+        if (isComplete)
         {
             CompleteAchievement(id, isHidden);
         }

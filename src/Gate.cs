@@ -23,11 +23,11 @@ public class Gate : MonoBehaviour,
         get { return _targetPosition; }
         set
         {
-            Vector2 value2 = new Vector2(Mathf.Round(value.x), Mathf.Round(value.y));
+            Vector2 snapped = new Vector2(Mathf.Round(value.x), Mathf.Round(value.y));
 
-            if (!_targetPosition.Equals(value2) && !isBlocked(value2))
+            if (!_targetPosition.Equals(snapped) && !isBlocked(snapped))
             {
-                _targetPosition = value2;
+                _targetPosition = snapped;
 
                 AudioController.instance.audioSource.PlayOneShot(sfxMove, PlayerPrefs.GetFloat("sfx_volume"));
             }

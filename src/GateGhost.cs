@@ -75,9 +75,9 @@ public class GateGhost : MonoBehaviour
         {
             t = 0f;
         }
-        float ELIT = t / duration;
-        tapSprite.transform.localPosition = Vector2.Lerp(pos1, pos2, ELIT);
-        Color c = Color.Lerp(c1, c2, ELIT);
+        float progress = t / duration;
+        tapSprite.transform.localPosition = Vector2.Lerp(pos1, pos2, progress);
+        Color c = Color.Lerp(c1, c2, progress);
         tapSprite.color = c;
         tooltip.color = c;
     }

@@ -94,8 +94,8 @@ public class LeaderboardController : MonoBehaviour {
         leaderboardModel.currentPage = null;
 
         if (leaderboardModel.playerRank == 0) {
-            ServiceController.instance.FindHiscore(leaderboardModel.isSD, (bool s1, int rank, int total) => {
-                if (s1) {
+            ServiceController.instance.FindHiscore(leaderboardModel.isSD, (bool success, int rank, int total) => {
+                if (success) {
                     leaderboardModel.playerRank = rank;
                     leaderboardModel.totalPlayers = total;
                     FetchPlayerPage();
@@ -108,8 +108,8 @@ public class LeaderboardController : MonoBehaviour {
 
     private void FetchPlayerPage() {
         int start = (leaderboardModel.playerRank - 1) / rowsPerPage * rowsPerPage;
-        ServiceController.instance.GetHiscore(start, rowsPerPage, leaderboardModel.isSD, (bool s2, Hiscore[] scores) => {
-            if (s2 && leaderboardModel.state == LeaderboardState.Player) {
+        ServiceController.instance.GetHiscore(start, rowsPerPage, leaderboardModel.isSD, (bool success, Hiscore[] scores) => {
+            if (success && leaderboardModel.state == LeaderboardState.Player) {
                 leaderboardModel.currentPage = scores;
                 leaderboardModel.pageStart = start;
             }

@@ -58,19 +58,19 @@ public class MissileBurst
                     launchMissile.Add(MissileType.Laser);
 
                     // 一定確率でレーザーを追加する
-                    float probability2 = Random.value;
+                    float secondLaserDraw = Random.value;
                     // Difficulty 202 gives 0.1 + 0.2 = 0.3, and from 203 up the value is capped at
                     // 0.4.
-                    float threshold = 0.1f + Mathf.Min(0.3f, (difficulty - 200) / 10f);
-                    if (difficulty > 200 && probability2 < threshold)
+                    float secondLaserThreshold = 0.1f + Mathf.Min(0.3f, (difficulty - 200) / 10f);
+                    if (difficulty > 200 && secondLaserDraw < secondLaserThreshold)
                     {
                         launchTime.Add(time);
                         launchMissile.Add(MissileType.Laser);
 
                         // さらに一定確率でレーザー追加
-                        float probability3 = Random.value;
-                        float threshold2 = 0.1f + Mathf.Min(0.3f, (difficulty - 400) / 10f);
-                        if (difficulty > 400 && probability3 < threshold2)
+                        float thirdLaserDraw = Random.value;
+                        float thirdLaserThreshold = 0.1f + Mathf.Min(0.3f, (difficulty - 400) / 10f);
+                        if (difficulty > 400 && thirdLaserDraw < thirdLaserThreshold)
                         {
                             launchTime.Add(time);
                             launchMissile.Add(MissileType.Laser);
@@ -117,16 +117,16 @@ public class MissileBurst
 
     /// <summary>
     /// Scores the burst against the time about to be filled: the missile weights, each scaled by a
-    /// factor that earlier missiles raised, times rate squared, times ln(length), minus 1. Up to
+    /// factor that earlier missiles raised, times rate squared, times ln(time), minus 1. Up to
     /// time 1, ln is not positive, so any positive difficulty keeps generation running past time 1.
     /// Example: three Slow at 1.2 give rate 8/6.2 ≈ 1.29 and weights ≈ 9.09, so the score is ≈ 9.09
     /// × 1.66 × 0.182 - 1 ≈ 1.75.
     /// </summary>
-    private float EvaluateDifficulty(float length)
+    private float EvaluateDifficulty(float time)
     {
         if (launchTime.Count == 0) return 0;
 
-        float rate = Mathf.Max(1, (launchMissile.Count + 5) / (length + 5));
+        float rate = Mathf.Max(1, (launchMissile.Count + 5) / (time + 5));
 
         // 個別の難易度 : Slow 3, Medium 4.5, Fast 7.5, Laser 10
         float difficulty = 0;
@@ -154,6 +154,6 @@ public class MissileBurst
             }
         }
 
-        return difficulty * Mathf.Pow(rate, 2f) * Mathf.Log(length) - 1;
+        return difficulty * Mathf.Pow(rate, 2f) * Mathf.Log(time) - 1;
     }
 }

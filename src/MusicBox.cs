@@ -60,11 +60,11 @@ public class MusicBox : MonoBehaviour {
 	public void AddVisitor() {
 		int x = Random.Range(0, gameWidth);
 		int y = Random.Range(0, gameHeight);
-		float r = Random.Range(0, 4) * Mathf.PI / 2f;
+		float angle = Random.Range(0, 4) * Mathf.PI / 2f;
 		var visitor = Instantiate(visitorPrefab, transform);
 		visitor.transform.position = new Vector2(origin.x+x, origin.y+y);
-		visitor.vx = (int)Mathf.Cos(r);
-		visitor.vy =(int) Mathf.Sin(r);
+		visitor.vx = (int)Mathf.Cos(angle);
+		visitor.vy =(int) Mathf.Sin(angle);
 		visitors.Add(visitor);
 	}
 

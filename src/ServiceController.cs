@@ -316,9 +316,9 @@ public class ServiceController : MonoBehaviour
     {
         if (PlayerPrefs.GetInt("pending_hiscore") > 0)
         {
-            PostHiscore((bool s1) =>
+            PostHiscore((bool successful) =>
             {
-                if (s1)
+                if (successful)
                 {
                     PlayerPrefs.SetInt("pending_hiscore", 0);
                 }
@@ -337,17 +337,17 @@ public class ServiceController : MonoBehaviour
     
     private IEnumerator GetFriendHiscoreRoutine(List<string> fbIds, bool isSD, GetFriendHiscoreCallback callback)
     {
-        string idsMd5 = "'" + fbIds[0] + "'";
+        string quotedIds = "'" + fbIds[0] + "'";
 
         for (int i = 1; i < fbIds.Count; i++)
         {
-            idsMd5 += ",'" + fbIds[i] + "'";
+            quotedIds += ",'" + fbIds[i] + "'";
         }
 
         WWWForm form = new WWWForm();
-        string hash = Md5(idsMd5 + SECRET_KEY);
+        string hash = Md5(quotedIds + SECRET_KEY);
         
-        form.AddField("ids", idsMd5);
+        form.AddField("ids", quotedIds);
         form.AddField("isSD", isSD ? 1 : 0);
         form.AddField("hash", hash);
         

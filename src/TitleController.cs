@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 
 public class TitleController : MonoBehaviour {
 
-    int[] thr = new[] { 0, 0, 10, 30, 70, 150, 400, 1000 };
+    int[] reflectorThresholds = new[] { 0, 0, 10, 30, 70, 150, 400, 1000 };
 
     public MissileController missileController;
     public LeaderboardController leaderboardController;
@@ -75,9 +75,9 @@ public class TitleController : MonoBehaviour {
     }
 
     private void GenerateGates() {
-        for (var i = 0; i < thr.Length; i++) {
-            if (gameModel.score >= thr[i]) {
-                thr[i] = int.MaxValue;
+        for (var i = 0; i < reflectorThresholds.Length; i++) {
+            if (gameModel.score >= reflectorThresholds[i]) {
+                reflectorThresholds[i] = int.MaxValue;
                 var reflector = Instantiate(reflectorPrefab, gateParent);
                 reflector.transform.position = FindFreeGrid();
                 reflector.orientationNW = Random.value > .5f;
