@@ -55,7 +55,7 @@ public class AchievementView : MonoBehaviour {
         int unlocked = ZPlayerPrefs.GetInt("normal_achievements_completed");
         int total = AchievementStore.instance.NormalAchievementCount();
 
-        pieStar.fillAmount = (float) unlocked / (float) total;
+        pieStar.fillAmount = (float) unlocked / total;
         progressStar.text = string.Format("{0}/{1}", unlocked, total);
     }
 
@@ -63,7 +63,7 @@ public class AchievementView : MonoBehaviour {
         int unlocked = ZPlayerPrefs.GetInt("hidden_achievements_completed");
         int total = AchievementStore.instance.HiddenAchievementCount();
 
-        pieHidden.fillAmount = (float)unlocked / (float)total;
+        pieHidden.fillAmount = (float)unlocked / total;
         progressHidden.text = string.Format("{0}/{1}", unlocked, total);
     }
 
@@ -72,7 +72,7 @@ public class AchievementView : MonoBehaviour {
         int total = AchievementStore.instance.NormalAchievementCount();
         
         gainPtWidget.SetActive(unlocked == total);
-        tpRankingWidget.SetActive(!(unlocked == total));
+        tpRankingWidget.SetActive(unlocked != total);
 
         tpText.text = ZPlayerPrefs.GetInt("trophy_points").ToString();
     }

@@ -12,7 +12,7 @@ public class CameraView : MonoBehaviour
 	void Start ()
     {
         // シーンの幅を決めて横幅のカメラの倍率を決める
-        float ratio = (float)(Screen.width) / Screen.height;
+        float ratio = (float)Screen.width / Screen.height;
         // At 16:9 landscape, 5.2/1.78 ≈ 2.9, so 3.2 is used.
         Camera.main.orthographicSize = Mathf.Max(3.2f, 5.2f / ratio);
 
@@ -21,6 +21,6 @@ public class CameraView : MonoBehaviour
 
     void Update()
     {
-        bloom.enabled = PlayerPrefs.GetInt("high_quality") > 0 ? true : false;
+        bloom.enabled = PlayerPrefs.GetInt("high_quality") > 0;
     }
 }

@@ -102,6 +102,6 @@ public class DIYTutorialView : MonoBehaviour
     /// </summary>
     public static Vector2 IndexToWorld(int x, int y)
     {
-        return new Vector2((float)(x - 4), (float)(y - 2));
+        return new Vector2(x - 4, y - 2);
     }
 }

@@ -114,8 +114,7 @@ public class FBController : MonoBehaviour
 
     public void GetFriendIds(GetFriendIdsCallback callback)
     {
-        bool loggedIn = CheckLeaderboardPermission();
-        if (!loggedIn)
+        if (!CheckLeaderboardPermission())
         {
             callback(false, null);
             return;

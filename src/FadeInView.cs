@@ -7,7 +7,6 @@ public class FadeInView : MonoBehaviour {
 
 	Image image;
 	Color c;
-	Color o;
 
 
 	// Use this for initialization
@@ -15,7 +14,6 @@ public class FadeInView : MonoBehaviour {
 		image = GetComponent<Image>();
 		image.enabled = true;
 		c = image.color;
-		o = c;
 	}
 	
 	// Update is called once per frame

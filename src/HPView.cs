@@ -47,8 +47,7 @@ public class HPView : MonoBehaviour
     {
         oneUpText.gameObject.SetActive(true);
         var pos = oneUpText.rectTransform.anchoredPosition;
-        var oriC = oneUpText.color;
-        var c = oriC;
+        var c = oneUpText.color;
         c.a = 0;
         pos.y = -10;
         oneUpText.color = c;

@@ -152,7 +152,7 @@ public class LeaderboardView : MonoBehaviour
 
         // The floor of 0.0001 makes the best possible text TOP 0.01%; rank 50 of 20,000 gives
         // 0.0025, shown as TOP 0.25%.
-        float percentage = Mathf.Max(0.0001f, (float)rank / (float)total);
+        float percentage = Mathf.Max(0.0001f, (float)rank / total);
         topRankText.text = string.Format("TOP {0:N2}%", percentage * 100);
 
         // Calculate color and title
@@ -212,7 +212,7 @@ public class LeaderboardView : MonoBehaviour
     private void UpdateWidget3(bool isSD)
     {
         bool isPurchased = ZPlayerPrefs.GetInt("premium_purchased") > 0;
-        switchModeView.gameObject.SetActive(isPurchased);
+        switchModeView.SetActive(isPurchased);
 
         regularModeView.SetActive(!isSD);
         sdModeView.SetActive(isSD);

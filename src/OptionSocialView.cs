@@ -11,7 +11,6 @@ public class OptionSocialView : TableView
 
     private void OnEnable()
     {
-        bool loggedIn = FBController.instance.CheckLeaderboardPermission();
-        facebookButton.interactable = loggedIn;
+        facebookButton.interactable = FBController.instance.CheckLeaderboardPermission();
     }
 }

@@ -37,8 +37,7 @@ public class OverView : MonoBehaviour
             {
                 // Ranks of 10000 and above show a percentile rounded to a whole number by N0: rank
                 // 12345 of 100000 shows TOP 12%.
-                string percent = string.Format("{0} TOP {1:N0}%", rankNoticeTextForUser, ((float)(gameModel.rank) / gameModel.total) * 100f);
-                worldRankText.text = percent;
+                worldRankText.text = string.Format("{0} TOP {1:N0}%", rankNoticeTextForUser, (float)gameModel.rank / gameModel.total * 100f);
             }
             Color textColor = new Color(233f / 255f, 233f / 255f, 233f / 255f);
             StartCoroutine(RankAnimation(textColor));
@@ -64,8 +63,7 @@ public class OverView : MonoBehaviour
     {
         newHiscoreText.gameObject.SetActive(true);
         var pos = newHiscoreText.rectTransform.anchoredPosition;
-        var oriC = newHiscoreText.color;
-        var c = oriC;
+        var c = newHiscoreText.color;
         c.a = 0;
         pos.y = -10;
         newHiscoreText.color = c;

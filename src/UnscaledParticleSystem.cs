@@ -3,7 +3,7 @@ using UnityEngine;
 [RequireComponent(typeof(ParticleSystem))]
 public class UnscaledParticleSystem : MonoBehaviour
 {
-    private ParticleSystem particles = default(ParticleSystem);
+    private ParticleSystem particles;
 
     private void Start()
     {
