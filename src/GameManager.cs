@@ -1,6 +1,3 @@
-/// <summary>
-/// Named values only; no members carry data, logic or explicit numbers.
-/// </summary>
 public enum GameState
 {
     Playing,

@@ -35,7 +35,7 @@ public class LaunchSite : MonoBehaviour
         {
             source = AudioController.instance.audioSource;
         }
-        else // Otherwise, possible multiple launch sites may play their own distinct launch sites.
+        else // A site with its own AudioSource pans its sounds to where it stands.
         {
             source.panStereo = transform.position.x / 6;
         }
@@ -55,7 +55,7 @@ public class LaunchSite : MonoBehaviour
         launchingMissile.transform.position = transform.position;
         launchingMissile.position = transform.position;
 
-        float angleR = (this.transform.eulerAngles.z - 90) * Mathf.Deg2Rad;
+        float angleR = (transform.eulerAngles.z - 90) * Mathf.Deg2Rad;
         launchingMissile.initialVelocity = new Vector2(Mathf.Cos(angleR), Mathf.Sin(angleR)) * launchingMissile.initialSpeed;
 
         var ledColor = 0;
