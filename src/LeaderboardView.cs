@@ -230,16 +230,7 @@ public class LeaderboardView : MonoBehaviour
             globalToggle.interactable = true;
 
             // Here, as in the loaded branch, the player tab needs a high score in the current mode.
-            int score = 0;
-            if (isSD)
-            {
-                score = ZPlayerPrefs.GetInt("sd_hiscore");
-            }
-            else
-            {
-                score = ZPlayerPrefs.GetInt("hiscore");
-            }
-            playerToggle.interactable = score > 0;
+            playerToggle.interactable = ZPlayerPrefs.GetInt(hiscoreKey) > 0;
             
             friendToggle.interactable = true;
         }
